@@ -1,0 +1,44 @@
+using Mirror;
+using UnityEngine;
+
+public class Racket : NetworkBehaviour
+{
+    private Rigidbody2D _rigidbody2D;
+
+    [Header("Scale")]
+    [SerializeField, SyncVar(hook = nameof(ChangeScale))]
+    public float _scale = 1;
+
+    [Space]
+    [Header("Speed")]
+    [SerializeField, SyncVar]
+    public float _speed = 150f;
+
+    private void ChangeScale(float oldValue, float newValue)
+    {
+        transform.localScale = new Vector3(1, 1, 1) * _scale;
+    }
+
+    void Start()
+    {
+        _rigidbody2D = GetComponent<Rigidbody2D>();
+    }
+    void FixedUpdate()
+    {
+        if (isOwned)
+        {
+            if (Input.GetKey(KeyCode.LeftShift))
+            {
+                Cmd(Input.GetAxisRaw("Horizontal"), _speed);
+            }
+            else
+            {
+                Cmd(Input.GetAxisRaw("Horizontal"), _speed / 2);
+            }
+        }
+
+    }
+    [Command]
+    void Cmd(float vector, float speed) => SendMove(Mathf.Clamp(vector, -1f, 1f), Mathf.Clamp(speed, 0f, _speed));
+    private void SendMove(float vector, float speed) => _rigidbody2D.velocity = Vector2.right * vector * speed;
+}
