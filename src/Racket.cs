@@ -8,11 +8,22 @@ public class Racket : NetworkBehaviour
     [Header("Scale")]
     [SerializeField, SyncVar(hook = nameof(ChangeScale))]
     public float _scale = 1;
+    public float Network_scale
+    {
+        get => _scale;
+        set
+        {
+            float oldValue = _scale;
+            _scale = value;
+            ChangeScale(oldValue, value);
+        }
+    }
 
     [Space]
     [Header("Speed")]
     [SerializeField, SyncVar]
     public float _speed = 150f;
+    public float Network_speed { get => _speed; set => _speed = value; }
 
     private void ChangeScale(float oldValue, float newValue)
     {

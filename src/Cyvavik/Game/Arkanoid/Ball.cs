@@ -16,6 +16,7 @@ namespace Cyvavik.Game.Arkanoid
 
         [SerializeField, SyncVar]
         public float _speed = 100;
+        public float Network_speed { get => _speed; set => _speed = value; }
 
         [SerializeField, SyncVar]
         public float _speedAdd = 1;

@@ -13,8 +13,10 @@ namespace Cyvavik.Game.Arkanoid
     {
         [SerializeField, SyncVar]
         private int _lives = 1;
+        public int Network_lives { get => _lives; set => _lives = value; }
         [SerializeField, SyncVar]
         private bool _isDestroyed;
+        public bool Network_isDestroyed { get => _isDestroyed; set => _isDestroyed = value; }
 
         public int Lives { get { return _lives; } set { SetValue(value); } }
 
