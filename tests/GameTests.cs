@@ -134,6 +134,7 @@ public class GameTests
 		finally
 		{
 			client.Kill();
+			Directory.Delete(app, true);
 		}
 	}
 
