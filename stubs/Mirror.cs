@@ -121,6 +121,7 @@ namespace Mirror
 			listener = null;
 			active = false;
 			inbox.Clear();
+			handlers.Clear();
 			spawned.ForEach(Object.Destroy);
 			spawned.Clear();
 		}
@@ -168,12 +169,12 @@ namespace Mirror
 		public bool isNetworkActive => NetworkServer.active || NetworkClient.isConnected;
 		ushort port => GetComponent<KcpTransport>().port;
 
-		public virtual void Start() { }
 		void LateUpdate() => NetworkServer.Process();
 
 		public void StartHost()
 		{
 			NetworkServer.Listen(port);
+			OnStartServer();
 			ServerChangeScene(onlineScene);
 			NetworkClient.isConnected = true;
 			OnClientConnect();
@@ -201,6 +202,7 @@ namespace Mirror
 		}
 
 		public virtual void ServerChangeScene(string newSceneName) => SceneManager.LoadScene(newSceneName);
+		public virtual void OnStartServer() { }
 		public virtual void OnClientConnect() { }
 		public virtual void OnClientDisconnect() { }
 

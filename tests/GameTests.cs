@@ -65,6 +65,9 @@ public class GameTests
 		menu.field.game.PortAdress = "1234";
 		JSONController.Load(menu, "/Save", "Missing");
 		Assert.Contains("\"1234\"", File.ReadAllText(folder + "/Save/Missing.json"));
+		menu.field.game.PortAdress = "5678";
+		JSONController.Save(menu, "Save", "Missing");
+		Assert.Contains("\"5678\"", File.ReadAllText(folder + "/Save/Missing.json"));
 	}
 
 	[Fact]
@@ -83,7 +86,8 @@ public class GameTests
 		Start();
 		Run("port 7781", "name Ann");
 		Assert.Equal(7781, Find<KcpTransport>().port);
-		Assert.Equal("Ann", Find<StatsLoader>()._playerInfo.Name);
+		var info = Find<StatsLoader>()._playerInfo;
+		Assert.Equal((0, "Ann"), (info.Score, info.Name));
 		Run("port abc");
 		Assert.Equal(0, Find<KcpTransport>().port);
 		Assert.Contains("\"abc\"", File.ReadAllText(folder + "/Save/Menu.json"));
@@ -100,6 +104,11 @@ public class GameTests
 		Run("create", "run 2");
 		Assert.Same(level, Find<LevelController>());
 		Assert.Single(Object.FindObjectsOfType<Racket>());
+		var manager = Find<NetworkManager>();
+		manager.OnCreateCharacter(new NetworkConnectionToClient(), default);
+		Run("next", "run 3");
+		manager.OnCreateCharacter(new NetworkConnectionToClient(), default);
+		Assert.False(Named("Top wall").activeSelf);
 	}
 
 	[Fact]
@@ -156,6 +165,8 @@ public class GameTests
 		Assert.False(NetworkServer.active);
 		Assert.NotNull(Find<RoomController>());
 		Assert.Empty(Object.FindObjectsOfType<Racket>());
+		Run("create", "run 1");
+		Assert.Single(Object.FindObjectsOfType<Racket>());
 		Run("exit");
 		Assert.True(Program.quit);
 	}
@@ -249,9 +260,10 @@ public class GameTests
 	public void DestroyedBlockAddsToTheSavedScore()
 	{
 		Host();
+		Run("next", "run 3");
 		Find<Block>().Lives = 0;
 		Run("run 55");
-		Assert.True(Saved().Score > 0);
+		Assert.Equal(1, Saved().Score);
 	}
 
 	[Fact]

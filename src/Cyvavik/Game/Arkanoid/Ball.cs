@@ -31,7 +31,7 @@ namespace Cyvavik.Game.Arkanoid
         {
             if (_rigidbody2D.velocity.y <= 1 && _rigidbody2D.velocity.y >= -1)
             {
-                _rigidbody2D.AddForce(new Vector2(0, Random.Range(-1, 1)));
+                _rigidbody2D.AddForce(new Vector2(0, Random.Range(-1, 2)));
             }
         }
 

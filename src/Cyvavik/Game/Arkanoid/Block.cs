@@ -54,15 +54,18 @@ namespace Cyvavik.Game.Arkanoid
         private IEnumerator DestroyBlock()
         {
             yield return new WaitForSeconds(TimeToDestroy);
+            // Sent while the object is still spawned, so that clients get it.
+            DestroyCmd();
             Destroy(gameObject);
             NetworkServer.Destroy(gameObject);
             OnDestroyBlock.Invoke();
             LevelController.OnDestroyBlock.Invoke(this);
-            DestroyCmd();
         }
         [ClientRpc]
         private void DestroyCmd()
         {
+            // The host has raised these events in DestroyBlock already.
+            if (isServer) return;
             OnDestroyBlock.Invoke();
             LevelController.OnDestroyBlock.Invoke(this);
         }

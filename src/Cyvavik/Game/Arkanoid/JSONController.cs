@@ -9,14 +9,14 @@ namespace Cyvavik.Game.Arkanoid
         public static void Save(object item, string path, string name)
         {
             Directory.CreateDirectory(Application.dataPath + "/" + path);
-            File.WriteAllText(Application.dataPath + path+ "/" + name + ".json", JsonUtility.ToJson(item));
+            File.WriteAllText(Application.dataPath + "/" + path + "/" + name + ".json", JsonUtility.ToJson(item));
         }
 
         public static System.Object Load(object item, string path, string name)
         {
             try
             {
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(Application.dataPath + path + "/" + name + ".json"), item);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(Application.dataPath + "/" + path + "/" + name + ".json"), item);
             }
             catch
             {

@@ -28,8 +28,8 @@ namespace Cyvavik.Game.Arkanoid
             _layerBallInspector;
 
         /// <summary>
-        /// These events are static, so every listener added in Start stays on them after this
-        /// object is destroyed by a scene reload.
+        /// These events are static, so the listeners added in Start are taken off in OnDestroy when a
+        /// scene reload destroys this object.
         /// </summary>
         public static UnityEvent<Block, int> OnDamagedBlock = new UnityEvent<Block, int>();
         public static UnityEvent<Block> OnDestroyBlock = new UnityEvent<Block>();
@@ -55,6 +55,11 @@ namespace Cyvavik.Game.Arkanoid
             GenerateLevel();
 
             OnDestroyBlock.AddListener(AddScore);
+        }
+        private void OnDestroy()
+        {
+            NetworkManager.OnPlayerConnected.RemoveListener(ReloadPlayerList);
+            OnDestroyBlock.RemoveListener(AddScore);
         }
         public void GenerateLevel()
         {
@@ -95,15 +100,14 @@ namespace Cyvavik.Game.Arkanoid
         [Server]
         void Server_AddScore()
         {
-            // The host's own process runs the server and the client method below, so on the host
-            // this line and the next both add one to the score.
             _playerInfo.Score++;
             Client_AddScore();
         }
         [Client]
         void Client_AddScore()
         {
-            _playerInfo.Score++;
+            // On the host the server method above has already counted this block.
+            if (!isServer) _playerInfo.Score++;
         }
         /// <summary>
         /// The identity is ignored; the list is always rebuilt in full.

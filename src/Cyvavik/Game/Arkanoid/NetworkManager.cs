@@ -15,9 +15,9 @@ namespace Cyvavik.Game.Arkanoid
         public List<NetworkIdentity> Players = new List<NetworkIdentity>();
 
         public bool playerSpawned;
-        public override void Start()
+        public override void OnStartServer()
         {
-            // The server handler has to be registered before any client sends its message.
+            // Each start of the server registers the handler again, as shutting it down clears it.
             NetworkServer.RegisterHandler<PosMessage>(OnCreateCharacter);
         }
         public static UnityEvent<NetworkIdentity> OnPlayerConnected = new UnityEvent<NetworkIdentity>();
@@ -69,11 +69,11 @@ namespace Cyvavik.Game.Arkanoid
         {
             try
             {
-                // Refuses to start while a client or server is already running; exceptions are
-                // swallowed.
+                // Refuses to start while a client or server is already running; a failure to start
+                // is logged.
                 if (!NetworkClient.isConnected && !NetworkServer.active)
                     StartHost();
-            } catch { }
+            } catch (System.Exception e) { Debug.Log(e.Message); }
         }
         public void Connect(string ipAdress)
         {

@@ -24,6 +24,7 @@ namespace Cyvavik.Game.Arkanoid
             set
             {
                 _name = value;
+                JSONController.Save(this, path, name);
             }
         }
         public int Level {

@@ -14,6 +14,8 @@ namespace Cyvavik.Game.Arkanoid
             CheckWall(null);
         }
 
+        void OnDestroy() => NetworkManager.OnPlayerConnected.RemoveListener(CheckWall);
+
         public void CheckWall(NetworkIdentity networkIdentity)
         {
             if (_levelController.Players.Count >= 2)
