@@ -25,9 +25,9 @@ public class Buff : NetworkBehaviour
     }
     void Start()
     {
-        int[] mass = new int[] { -1, 1 };
-        int random = mass[Random.Range(0, 2)];
-        _rigidbody2D.velocity = new Vector2(0, random) * Random.Range(_speed.x, _speed.y); 
+        int[] directions = new int[] { -1, 1 };
+        int direction = directions[Random.Range(0, 2)];
+        _rigidbody2D.velocity = new Vector2(0, direction) * Random.Range(_speed.x, _speed.y); 
     }
     private void OnTriggerEnter2D(Collider2D col)
     {

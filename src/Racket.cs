@@ -40,16 +40,16 @@ public class Racket : NetworkBehaviour
         {
             if (Input.GetKey(KeyCode.LeftShift))
             {
-                Cmd(Input.GetAxisRaw("Horizontal"), _speed);
+                CmdMove(Input.GetAxisRaw("Horizontal"), _speed);
             }
             else
             {
-                Cmd(Input.GetAxisRaw("Horizontal"), _speed / 2);
+                CmdMove(Input.GetAxisRaw("Horizontal"), _speed / 2);
             }
         }
 
     }
     [Command]
-    void Cmd(float vector, float speed) => SendMove(Mathf.Clamp(vector, -1f, 1f), Mathf.Clamp(speed, 0f, _speed));
+    void CmdMove(float vector, float speed) => SendMove(Mathf.Clamp(vector, -1f, 1f), Mathf.Clamp(speed, 0f, _speed));
     private void SendMove(float vector, float speed) => _rigidbody2D.velocity = Vector2.right * vector * speed;
 }

@@ -55,14 +55,14 @@ namespace Cyvavik.Game.Arkanoid
         {
             yield return new WaitForSeconds(TimeToDestroy);
             // Sent while the object is still spawned, so that clients get it.
-            DestroyCmd();
+            ClientDestroy();
             Destroy(gameObject);
             NetworkServer.Destroy(gameObject);
             OnDestroyBlock.Invoke();
             LevelController.OnDestroyBlock.Invoke(this);
         }
         [ClientRpc]
-        private void DestroyCmd()
+        private void ClientDestroy()
         {
             // The host has raised these events in DestroyBlock already.
             if (isServer) return;

@@ -12,9 +12,9 @@ namespace Cyvavik.Game.Arkanoid
         public GameObject[] _spawnes;
         public void Spawn()
         {
-            foreach (var _spawnObject in _spawnes)
+            foreach (var spawnObject in _spawnes)
             {
-                NetworkServer.Spawn(diContainer.InstantiatePrefab(_spawnObject, transform.position, transform.rotation, null));
+                NetworkServer.Spawn(diContainer.InstantiatePrefab(spawnObject, transform.position, transform.rotation, null));
             }
         }
     }

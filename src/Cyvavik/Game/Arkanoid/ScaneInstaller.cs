@@ -9,7 +9,7 @@ namespace Cyvavik.Game.Arkanoid
     public class ScaneInstaller : MonoInstaller
     {
         [SerializeField] private LevelController _levelController;
-        [Inject] private NetworkManager _networManager;
+        [Inject] private NetworkManager _networkManager;
 
         public override void InstallBindings()
         {
