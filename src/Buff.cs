@@ -26,7 +26,7 @@ public class Buff : NetworkBehaviour
     void Start()
     {
         int[] directions = new int[] { -1, 1 };
-        int direction = directions[Random.Range(0, 2)];
+        int direction = directions[Random.Range(0, directions.Length)];
         _rigidbody2D.velocity = new Vector2(0, direction) * Random.Range(_speed.x, _speed.y); 
     }
     private void OnTriggerEnter2D(Collider2D col)

@@ -27,7 +27,7 @@ public class Racket : NetworkBehaviour
 
     private void ChangeScale(float oldValue, float newValue)
     {
-        transform.localScale = new Vector3(1, 1, 1) * _scale;
+        transform.localScale = Vector3.one * _scale;
     }
 
     void Start()
